@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The row of star buttons on the feedback bar; each star calls FeedbackControl.onRatingSet.
+/// </summary>
+public class RatingBar : MonoBehaviour {
+}
