@@ -44,7 +44,7 @@ public class DotMaker : MonoBehaviour {
 	private float genRadius;
 	private float removeRadius;
 	private float shiftOffset;
-	private float curOffset;
+	private int curOffset;
 	private int segmentMax;
 	private int lastSegmentIndex;
 	private int lastDotIndex;
