@@ -15,16 +15,19 @@ public static class Program {
 		Scenes.register();
 		Engine.LoadScene(Scenes.SPLASH);
 		string line;
-		while ((line = Console.ReadLine()) != null) {
-			line = line.Trim();
-			if (line.Length == 0 || line.StartsWith("#")) continue;
-			Console.WriteLine("> " + line);
-			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			try {
-				run(words[0], words.Skip(1).ToArray());
-			} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) {
-				Console.WriteLine("usage: wait S | touch X Y | drag X Y S | release | back | tap NAME | pause | resume | look");
-			}
+		while ((line = Console.ReadLine()) != null) execute(line);
+	}
+
+	/// <summary>One typed line: blank lines and lines starting with # are skipped.</summary>
+	public static void execute(string line) {
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#")) return;
+		Console.WriteLine("> " + line);
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		try {
+			run(words[0], words.Skip(1).ToArray());
+		} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) {
+			Console.WriteLine("usage: wait S | touch X Y | drag X Y S | release | back | tap NAME | pause | resume | look");
 		}
 	}
 

@@ -308,6 +308,7 @@ public static class Scenes {
 		PlatformSelector platform = bar.gameObject.AddComponent<PlatformSelector>();
 		platform.androidItem = image("AndroidBadge", bar.gameObject).gameObject;
 		platform.iosItem = image("IosBadge", bar.gameObject).gameObject;
+		platform.iosItem.SetActive(false);
 		return bar.gameObject;
 	}
 
@@ -345,8 +346,11 @@ public static class Scenes {
 	/// <summary>The two spinners that SocialControl starts by name, under one progress object.</summary>
 	static GameObject spinners(GameObject parent) {
 		GameObject progress = ui("Progress", parent);
-		image("ProgressLeaderboard", progress).gameObject.AddComponent<ProgressAnimator>();
-		image("ProgressAchievements", progress).gameObject.AddComponent<ProgressAnimator>();
+		foreach (string name in new[] { "ProgressLeaderboard", "ProgressAchievements" }) {
+			Image spinner = image(name, progress);
+			spinner.enabled = false;
+			spinner.gameObject.AddComponent<ProgressAnimator>();
+		}
 		return progress;
 	}
 
