@@ -210,11 +210,11 @@ public static class Scenes {
 		}
 		dot(region, "end", 0, 3.5f, 5);
 		branchDots(region, 0.7f * 2, 2);
-		cross(region, -1.2f, 2.1f);
+		cross(region, -1.6f, 2.1f);
 		maker.regionPrefabs = new[] { Engine.MakePrefab(region) };
 
 		// The first dot of a bonus brings out the hidden rest.
-		GameObject bonus = path("Bonus", 1, 6, wave);
+		GameObject bonus = path("Bonus", 1, 8, wave);
 		for (int i = 0; i < bonus.transform.childCount; i++) bonus.transform.GetChild(i).GetComponent<DotControl>().invisibleInitially = i > 0;
 		bonus.transform.Find("dot1").GetComponent<DotControl>().triggerAppear = true;
 		maker.bonusPrefabs = new[] { bonus };
@@ -233,8 +233,8 @@ public static class Scenes {
 		maker.bonusPrefs = new float[] { 1 };
 		maker.branchPrefs = new float[] { 1 };
 		maker.transitionProbs = new[] {
-			new DotMaker.Probability { prob = new[] { 0.4f, 0.3f, 0.3f } },
-			new DotMaker.Probability { prob = new[] { 0.6f, 0.1f, 0.3f } },
+			new DotMaker.Probability { prob = new[] { 0.3f, 0.3f, 0.4f } },
+			new DotMaker.Probability { prob = new[] { 0.5f, 0f, 0.5f } },
 			new DotMaker.Probability { prob = new[] { 0.7f, 0.3f, 0f } }
 		};
 		maker.dotLevels = new[] { 0, 0, 40, 100, 200 };
