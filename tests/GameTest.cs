@@ -51,8 +51,10 @@ public abstract class GameTest : IDisposable {
 		return Engine.objects.First(g => g.name == name).GetComponent<T>();
 	}
 
+	/// <summary>Puts the finger on a point of the world; the trigger comes a frame later.</summary>
 	protected static void touch(Vector3 world) {
 		Vector3 p = Camera.main.WorldToScreenPoint(world);
 		type(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y));
+		Engine.Frame();
 	}
 }
