@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable {
 	protected readonly string saves = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
 	protected GameTest() {
+		Directory.CreateDirectory(saves);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saves);
 		Environment.SetEnvironmentVariable("CONFIG_URL", null);
 		Console.SetOut(output);
