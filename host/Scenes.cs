@@ -74,8 +74,8 @@ public static class Scenes {
 		button("Rate", play.gameObject, play.rateGame);
 
 		PromoPopupControl popup = ui("PromoPopup").AddComponent<PromoPopupControl>();
-		popup.unmindUrlAndroid = "https://play.google.com/store/apps/details?id=com.example.unmind";
-		popup.unmindUrlIos = "https://itunes.apple.com/us/app/unmind/id000000001?mt=8";
+		popup.unmindUrlAndroid = "https://play.google.com/store/apps/details?id=com.example.promo2";
+		popup.unmindUrlIos = "https://itunes.apple.com/us/app/promo2/id000000002?mt=8";
 		text("PromoMessage", popup.gameObject, "Try our new game!");
 		button("Go", popup.gameObject, popup.gotoUnmindPage);
 		button("Close", popup.gameObject, popup.dismiss);
@@ -298,10 +298,10 @@ public static class Scenes {
 
 	static GameObject promoBar() {
 		PromoBarControl bar = ui("PromoBar").AddComponent<PromoBarControl>();
-		bar.ANDROID_GS_URL = "https://play.google.com/store/apps/details?id=com.example.goonschool";
-		bar.IOS_GS_URL = "https://itunes.apple.com/us/app/goon-school/id000000002?mt=8";
-		bar.ANDROID_UM_URL = "https://play.google.com/store/apps/details?id=com.example.unmind";
-		bar.IOS_UM_URL = "https://itunes.apple.com/us/app/unmind/id000000001?mt=8";
+		bar.ANDROID_GS_URL = "https://play.google.com/store/apps/details?id=com.example.promo1";
+		bar.IOS_GS_URL = "https://itunes.apple.com/us/app/promo1/id000000001?mt=8";
+		bar.ANDROID_UM_URL = "https://play.google.com/store/apps/details?id=com.example.promo2";
+		bar.IOS_UM_URL = "https://itunes.apple.com/us/app/promo2/id000000002?mt=8";
 		button("PromoWordMint", bar.gameObject, bar.launchFTDPage);
 		button("PromoGoonSchool", bar.gameObject, bar.launchGSPage);
 		button("PromoUnmind", bar.gameObject, bar.launchUMPage);

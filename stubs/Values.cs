@@ -77,7 +77,7 @@ namespace UnityEngine {
 
 		/// <summary>Ints: max exclusive. Floats: max inclusive.</summary>
 		public static int Range(int min, int max) { return generator.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + generator.Next(1 << 24) / (float)((1 << 24) - 1) * (max - min); }
 	}
 
 	public struct Keyframe {

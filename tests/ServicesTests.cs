@@ -27,7 +27,7 @@ public class ServicesTests : GameTest {
 		config("<AdInterval>45</AdInterval><CrossPromo>unmind-3</CrossPromo>");
 		launch();
 		type("tap Go");
-		Assert.Contains("Open URL in browser: https://play.google.com/store/apps/details?id=com.example.unmind", printed);
+		Assert.Contains("Open URL in browser: https://play.google.com/store/apps/details?id=com.example.promo2", printed);
 		Assert.Contains("ec=CrossPromotion ea=Popup-Selected el=Unmind", printed);
 		config("<AdInterval>45</AdInterval><CrossPromo>unmind-4</CrossPromo>");
 		launch();
