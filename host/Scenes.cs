@@ -277,7 +277,7 @@ public static class Scenes {
 		return Engine.MakePrefab(g);
 	}
 
-	static DotControl dot(GameObject parent, string name, float x, float y, int index, int group = 1) {
+	public static DotControl dot(GameObject parent, string name, float x, float y, int index, int group = 1) {
 		GameObject g = make(name, parent, x, y);
 		g.tag = "Dot";
 		g.AddComponent<SpriteRenderer>();

@@ -14,20 +14,6 @@ public class GameplayTests : GameTest {
 	static string score { get { return find<Text>("Score").text; } }
 	static string reason { get { return find<Text>("GameOverReason").text; } }
 
-	/// <summary>A dot of our own beside the path, below the camera so that it does not move.</summary>
-	static DotControl place(GameObject parent, string name, int index, int group, float x, float y) {
-		GameObject g = new GameObject(name);
-		g.tag = "Dot";
-		g.transform.parent = parent.transform;
-		g.transform.position = new Vector3(x, y, 0);
-		g.AddComponent<SpriteRenderer>();
-		g.AddComponent<CircleCollider2D>().radius = 0.25f;
-		DotControl d = g.AddComponent<DotControl>();
-		d.localIndex = index;
-		d.groupCount = group;
-		return d;
-	}
-
 	[Fact]
 	public void DotsTakenInOrderScoreAndASkippedDotEndsTheGameAndSavesTheBest() {
 		play("Endless");
@@ -53,14 +39,15 @@ public class GameplayTests : GameTest {
 	[Fact]
 	public void AGroupIsTakenWholeBeforeTheNextIndexAndABranchAddsItsScore() {
 		play("Endless");
+		// Dots of our own beside the path, below the camera so that it does not move.
 		GameObject segment = new GameObject("segment");
-		DotControl left = place(segment, "dot", 1, 2, 1.5f, -4.5f), right = place(segment, "dot", 1, 2, 2.5f, -4.5f);
-		DotControl fork = place(segment, DotMaker.BRANCH_LEFT, 2, 1, 2.5f, -3.5f);
+		DotControl left = Scenes.dot(segment, "dot", 1.5f, -4.5f, 1, 2), right = Scenes.dot(segment, "dot", 2.5f, -4.5f, 1, 2);
+		DotControl fork = Scenes.dot(segment, DotMaker.BRANCH_LEFT, 2.5f, -3.5f, 2, 1);
 		fork.branchScore = 5;
 		GameObject arm = new GameObject("arm");
 		arm.transform.parent = fork.transform;
-		DotControl armDot = place(arm, "dot", 1, 1, 1.5f, -2.5f);
-		DotControl lone = place(segment, "dot", 3, 2, 2.5f, -2.5f), ahead = place(segment, "dot", 4, 1, 1.5f, -1.5f);
+		DotControl armDot = Scenes.dot(arm, "dot", 1.5f, -2.5f, 1, 1);
+		DotControl lone = Scenes.dot(segment, "dot", 2.5f, -2.5f, 3, 2), ahead = Scenes.dot(segment, "dot", 1.5f, -1.5f, 4, 1);
 		type("wait 0.1");
 
 		touch(left.transform.position);
