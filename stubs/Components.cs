@@ -89,7 +89,7 @@ namespace UnityEngine {
 	}
 
 	public class Animator : Behaviour {
-		public Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
 		public void SetBool(string name, bool value) { bools[name] = value; }
 	}

@@ -117,8 +117,6 @@ namespace UnityEngine {
 			Engine.objects.Add(this);
 		}
 
-		public GameObject gameObject { get { return this; } }
-
 		public bool activeSelf { get { return active; } }
 
 		public bool activeInHierarchy {
@@ -159,10 +157,6 @@ namespace UnityEngine {
 				if (type.IsInstanceOfType(c)) return c;
 			}
 			return null;
-		}
-
-		public static GameObject Find(string name) {
-			return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 
 		public void SendMessage(string methodName) { Engine.message(new[] { this }, methodName, Engine.NoArgument, SendMessageOptions.RequireReceiver); }
@@ -214,10 +208,10 @@ namespace UnityEngine {
 	/// <summary>Stand-in only: the world, the frame loop and scene loading that the engine runs.</summary>
 	public static class Engine {
 		public const float FrameTime = 1f / 60f;
-		public static readonly object NoArgument = new object();
+		internal static readonly object NoArgument = new object();
 		public static List<GameObject> objects = new List<GameObject>();
 		public static string sceneName = "";
-		public static bool paused;
+		static bool paused;
 
 		internal static int building, frame;
 		internal static List<KeyValuePair<Object, float>> destroyAt = new List<KeyValuePair<Object, float>>();

@@ -24,7 +24,6 @@ namespace UnityEngine {
 
 		public Vector3(float x, float y, float z = 0f) { this.x = x; this.y = y; this.z = z; }
 
-		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -51,14 +50,10 @@ namespace UnityEngine {
 		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static Color operator *(float d, Color c) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
 		public static Color operator *(Color c, float d) { return d * c; }
-		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
-		public static bool operator !=(Color x, Color y) { return !(x == y); }
-		public override bool Equals(object o) { return o is Color c && c == this; }
+		public override bool Equals(object o) { return o is Color c && (c.r, c.g, c.b, c.a) == (r, g, b, a); }
 		public override int GetHashCode() { return (r, g, b, a).GetHashCode(); }
 
 		public static Color Lerp(Color x, Color y, float t) { return x + Mathf.Clamp01(t) * (y - x); }
-
-		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public static class Mathf {
