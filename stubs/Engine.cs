@@ -399,11 +399,11 @@ namespace UnityEngine {
 		static void physics() {
 			var circles = objects.Where(g => g.activeInHierarchy)
 				.Select(g => g.GetComponent<CircleCollider2D>()).Where(c => c != null && c.enabled).ToList();
+			bool[] body = circles.Select(c => c.attachedRigidbody != null).ToArray();
 			var now = new HashSet<(GameObject, GameObject)>();
 			for (int i = 0; i < circles.Count; i++) {
-				bool body = circles[i].attachedRigidbody != null;
 				for (int j = i + 1; j < circles.Count; j++) {
-					if (!body && circles[j].attachedRigidbody == null) continue;
+					if (!body[i] && !body[j]) continue;
 					float reach = circles[i].radius + circles[j].radius;
 					Vector2 gap = (Vector2)circles[i].transform.position - (Vector2)circles[j].transform.position;
 					if (gap.magnitude >= reach) continue;
