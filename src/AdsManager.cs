@@ -214,6 +214,8 @@ public class AdsManager : MonoBehaviour {
   public void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)
   {
     print("HandleInterstitialFailedToLoad event received with message: " + args.Message);
+    // Only an opened ad schedules the next load, so a failed one asks again after AD_LOAD_TIME.
+    Invoke("loadInterstitial", AD_LOAD_TIME);
   }
 
   public void HandleInterstitialOpened(object sender, System.EventArgs args)

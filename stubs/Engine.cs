@@ -248,6 +248,7 @@ namespace UnityEngine {
 			Social.reset();
 			AudioListener.volume = 1f;
 			Soomla.Store.StoreInventory.balances.Clear();
+			GoogleMobileAds.Api.Ad.noFill = false;
 		}
 
 		public static void Register(string name, Action build) { scenes[name] = build; }

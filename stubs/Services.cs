@@ -56,8 +56,11 @@ namespace GoogleMobileAds.Api {
 
 	public enum AdPosition { Bottom }
 
-	/// <summary>No ad network: loading succeeds at once.</summary>
+	/// <summary>No ad network: loading succeeds at once, or fails while a test's noFill is set.</summary>
 	public abstract class Ad {
+		/// <summary>Stand-in only, for tests: the network has no ad to give.</summary>
+		public static bool noFill;
+
 		protected string kind, unitId;
 		bool loaded;
 
@@ -65,6 +68,11 @@ namespace GoogleMobileAds.Api {
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
 		public void LoadAd(AdRequest request) {
+			if (noFill) {
+				Debug.Log("Ads: " + kind + " " + unitId + " failed to load: no fill");
+				if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+				return;
+			}
 			Debug.Log("Ads: " + kind + " " + unitId + " loaded (" + request.description + ")");
 			loaded = true;
 			if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);

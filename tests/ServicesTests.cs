@@ -63,13 +63,16 @@ public class ServicesTests : GameTest {
 	}
 
 	[Fact]
-	public void AnInterstitialShowsAtGameOverOnlyPastTheIntervalAndNotAfterRemoveAds() {
+	public void AnInterstitialShowsAtGameOverOnlyPastTheIntervalEvenAfterAFailedLoadAndNotAfterRemoveAds() {
 		launch();
+		GoogleMobileAds.Api.Ad.noFill = true;
 		DataManager.instance.lifetimeDotCount = 500;
 		gameOver();
 		Assert.Equal(0, adsShown);
 
 		type("wait 115");
+		GoogleMobileAds.Api.Ad.noFill = false;
+		type("wait 10");
 		gameOver();
 		Assert.Equal(1, adsShown);
 
