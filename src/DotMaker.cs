@@ -264,6 +264,7 @@ public class DotMaker : MonoBehaviour {
 	}
 
 	private GameObject makeSegment(Vector3 position) {
+		bool hadPath = lastPath != null;
 		GameObject prefab = pickSegment ();
 
 		if (prefab == null) {
@@ -272,9 +273,9 @@ public class DotMaker : MonoBehaviour {
 		}
 
 		// A checkpoint is placed before the first segment after an unlock and shifts the spawn
-		// point to the checkpoint's end. lastPath is null only before the first path, which keeps
-		// a checkpoint from appearing at the very start.
-		if (unlockedSegmentIndex != -1 && lastPath != null) {
+		// point to the checkpoint's end. hadPath, read before pickSegment sets lastPath, is false
+		// only for the first path, which keeps a checkpoint from appearing at the very start.
+		if (unlockedSegmentIndex != -1 && hadPath) {
 			position = addCheckpoint (position);
 			unlockedSegmentIndex = -1;
 		}

@@ -11,6 +11,10 @@ public class GameplayTests : GameTest {
 
 	static DotControl dot(int index) { return dots().First(d => d.getIndex() == index); }
 
+	static CheckpointControl checkpoint(string level) {
+		return Engine.objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<CheckpointControl>()).FirstOrDefault(c => c != null && c.checkpointText.text == level);
+	}
+
 	static string score { get { return find<Text>("Score").text; } }
 	static string reason { get { return find<Text>("GameOverReason").text; } }
 
@@ -66,6 +70,8 @@ public class GameplayTests : GameTest {
 	[Fact]
 	public void DotTotalsRaiseTheLevelAndPlaceACheckpointAndABranch() {
 		play("Endless");
+		// The segment unlocked at the start follows the start path, behind a checkpoint.
+		Assert.Equal("StartPath(Clone)", checkpoint("1").transform.parent.name);
 		DotMaker maker = find<DotMaker>("Player");
 		Assert.False(maker.addDots(39));
 		Assert.Equal(1, maker.getCurLevel());
@@ -74,7 +80,7 @@ public class GameplayTests : GameTest {
 
 		Camera.main.transform.position = Camera.main.transform.position + new Vector3(0, 30, 0);
 		type("wait 0.5");
-		Assert.Contains(Engine.objects, g => g.activeInHierarchy && g.GetComponent<CheckpointControl>() != null && g.GetComponent<CheckpointControl>().checkpointText.text == "2");
+		Assert.NotNull(checkpoint("2"));
 		Assert.Contains(dots(), d => d.name.StartsWith("branch") && d.branchScore == 5 && d.transform.childCount > 0);
 	}
 
