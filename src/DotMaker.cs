@@ -449,7 +449,7 @@ public class DotMaker : MonoBehaviour {
 			lastPath = startPathPrefab;
 		} else {
 			SegmentControl lastSegment = lastPath.GetComponent<SegmentControl> ();
-			List<SegmentControl.SegmentInfo> list = filter (pathPrefabs, cur.segmentPrefs, curEndX);
+			List<SegmentControl.SegmentInfo> list = filter (pathPrefabs, lastSegment.segmentPrefs, curEndX);
 
 			if (list.Count > 0) {
 				prefab = pick (list).segmentPrefab;

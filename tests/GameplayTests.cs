@@ -73,14 +73,17 @@ public class GameplayTests : GameTest {
 		// The segment unlocked at the start follows the start path, behind a checkpoint.
 		Assert.Equal("StartPath(Clone)", checkpoint("1").transform.parent.name);
 		DotMaker maker = find<DotMaker>("Player");
+		// Regions and bonuses that name no followers of their own; a path follows the last path's table.
+		maker.regionPrefabs[0].GetComponent<SegmentControl>().segmentPrefs = maker.bonusPrefabs[0].GetComponent<SegmentControl>().segmentPrefs = null;
 		Assert.False(maker.addDots(39));
 		Assert.Equal(1, maker.getCurLevel());
 		Assert.True(maker.addDots(1));
 		Assert.Equal(2, maker.getCurLevel());
 
-		Camera.main.transform.position = Camera.main.transform.position + new Vector3(0, 30, 0);
+		Camera.main.transform.position = Camera.main.transform.position + new Vector3(0, 60, 0);
 		type("wait 0.5");
 		Assert.NotNull(checkpoint("2"));
+		Assert.DoesNotContain("prefab is null!", printed);
 		Assert.Contains(dots(), d => d.name.StartsWith("branch") && d.branchScore == 5 && d.transform.childCount > 0);
 	}
 
