@@ -225,7 +225,7 @@ public class GobblerControl : MonoBehaviour {
 			// 15.
 			int mins = (int)playTime / 60;
 			int secs = (int)playTime % 60;
-			timeText.text = string.Format("{1:D2}", mins, secs);
+			timeText.text = string.Format("{0}:{1:D2}", mins, secs);
 		}
 		
 		// Fires once per scene, on the first frame the score passes 100.

@@ -103,6 +103,6 @@ public class GameplayTests : GameTest {
 		Assert.Equal("", reason);
 		type("touch 20 20", "wait 10.5");
 		Assert.Equal("Time up!", reason);
-		Assert.Equal("00", find<Text>("Time").text);
+		Assert.Equal("0:00", find<Text>("Time").text);
 	}
 }
