@@ -70,7 +70,7 @@ public class Dialog : MonoBehaviour {
   }
 
   public void dismiss() {
-    transition.exit(false);
+    transition.exit(disableBackgroundScreen);
   }
 
   private void playPopupSound() {

@@ -11,6 +11,7 @@ public class FadeTransition : Transition {
 
 	private float startTime;
 	private State state;
+	private bool hideOptScreen;
 
 	// Update is called once per frame
 	void Update () {
@@ -22,7 +23,7 @@ public class FadeTransition : Transition {
 			canvas.alpha = 1f - fadeCurve.Evaluate (diff);
 
 			if (diff > fadeOutDuration) {
-				if (optScreen != null) {
+				if (!hideOptScreen && optScreen != null) {
 					optScreen.disable ();
 				}
 
@@ -47,10 +48,11 @@ public class FadeTransition : Transition {
 	}
 
 	public override void exit(bool hideOptScreen = false) {
-		// With a fade-out, optScreen is disabled when the fade ends, whatever hideOptScreen is.
+		// With a fade-out, optScreen is disabled when the fade ends, unless hideOptScreen.
 		if (hasFadeOut) {
 			startTime = Time.time;
 			state = State.HIDDEN;
+			this.hideOptScreen = hideOptScreen;
 		} else {
 			if (!hideOptScreen && optScreen != null) {
 				optScreen.disable ();

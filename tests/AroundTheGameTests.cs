@@ -133,6 +133,12 @@ public class AroundTheGameTests : GameTest {
 		Assert.False(shown("Dialog2"));
 		Assert.True(shown("DialogScreen"));
 
+		// A dialog that leaves the background alone does not take it away when it goes.
+		DialogManager.instance.dialogConfirm("Saved", "OK").hideBackgroundScreen(true).show();
+		type("wait 0.5", "tap Dialog1Center", "wait 0.5");
+		Assert.False(shown("Dialog1"));
+		Assert.True(shown("DialogScreen"));
+
 		DialogManager.instance.hideProgress();
 		type("wait 0.5");
 		Assert.False(shown("DialogScreen"));
