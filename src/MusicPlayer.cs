@@ -43,7 +43,7 @@ public class MusicPlayer : MonoBehaviour {
 	}
 	
 	IEnumerator fadeOutMusic() {
-		// Steps the volume down in FADE_STEPS equal parts, one per frame.
+		// Steps the volume down in FADE_STEPS equal parts, one per frame, then stops the music.
 		float dec = backgroundMusic.volume / FADE_STEPS;
 		float vol = backgroundMusic.volume;
 		while(vol > 0f) {
@@ -51,6 +51,7 @@ public class MusicPlayer : MonoBehaviour {
 			yield return null;
 			vol -= dec;
 		}
+		backgroundMusic.Stop();
 	}
 	
 	public void playGameOverMusic() {

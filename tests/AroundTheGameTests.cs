@@ -104,6 +104,10 @@ public class AroundTheGameTests : GameTest {
 		Assert.True(find<AudioSource>("BackgroundMusic").mute);
 		Assert.True(find<Toggle>("Mute").isOn);
 		Assert.True(find<Toggle>("Music").isOn);
+
+		MusicPlayer.instance.playGameOverMusic();
+		type("wait 0.5");
+		Assert.False(find<AudioSource>("BackgroundMusic").isPlaying);
 	}
 
 	[Fact]
