@@ -312,7 +312,7 @@ public class GobblerControl : MonoBehaviour {
 	}
 	
 	private void setMissed() {
-		dm.setMissed(missedUpper, 0);
+		dm.setMissed(missedUpper, missedLower);
 	}
 	
 	private void checkBranch(GameObject g, DotControl dc) {
@@ -454,7 +454,7 @@ public class GobblerControl : MonoBehaviour {
 				levelUpLabel.text = "Checkpoints Crossed";
 			}
 			
-			if(newBestText != null && isBest) {
+			if(newBestText != null) {
 				if(!isBest) {
 					newBestText.text = "High Score";
 				} else {
