@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A slide-up rating bar. Ratings of 4 or more offer app-store options, and lower ratings offer
-/// feedback options.
+/// A slide-up rating bar. Ratings of appStoreRatingThresh (4) or more offer app-store options, and
+/// lower ratings offer feedback options.
 /// </summary>
 public class FeedbackControl : MonoBehaviour
 {
@@ -87,6 +87,8 @@ public class FeedbackControl : MonoBehaviour
 
     public void show()
     {
+        // Disables queued while hidden would undo this show.
+        CancelInvoke("disable");
         // Set before display, so shouldShowRating refuses a second prompt in the same session.
         DataManager.instance.ratingBarShown = true;
         changeTime = Time.time;
@@ -187,7 +189,7 @@ public class FeedbackControl : MonoBehaviour
         }
 
         String[] labels = null;
-        if (rating >= 4)
+        if (rating >= appStoreRatingThresh)
         {
             labels = optionTextGood;
             description.text = descGood;
@@ -217,7 +219,7 @@ public class FeedbackControl : MonoBehaviour
             }
         }
 
-        Analytics.logRatingSet(rating, rating >= 4);
+        Analytics.logRatingSet(rating, rating >= appStoreRatingThresh);
     }
 
     private void gotoAppStore()

@@ -195,6 +195,8 @@ namespace UnityEngine {
 			Engine.invokes.Add(new Engine.Call { target = this, method = methodName, due = Time.time + time, frame = Engine.frame });
 		}
 
+		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(c => c.target == this && c.method == methodName); }
+
 		public void StartCoroutine(IEnumerator routine) {
 			var run = new Engine.Routine { owner = this, steps = routine };
 			if (Engine.step(run)) Engine.routines.Add(run);
@@ -309,8 +311,8 @@ namespace UnityEngine {
 			physics();
 			each("Update");
 			foreach (Call c in invokes.Where(c => c.frame < frame && c.due <= Time.time).ToList()) {
-				invokes.Remove(c);
-				if (!c.target.destroyed) call(c.target, c.method, NoArgument);
+				// One that an earlier call of this frame cancelled does not run.
+				if (invokes.Remove(c) && !c.target.destroyed) call(c.target, c.method, NoArgument);
 			}
 			foreach (Routine r in routines.ToList()) {
 				if (r.owner.destroyed || !r.owner.gameObject.activeInHierarchy || !step(r)) routines.Remove(r);
