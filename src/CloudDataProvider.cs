@@ -45,8 +45,8 @@ public class CloudDataProvider : MonoBehaviour {
 
 	private void updateCrossPromo(string tag) {
 		string oldTag = PlayerPrefs.GetString(KEY_CROSSPROMO_TAG, "");
-		// Blank or whitespace tags are ignored and the old tag is kept.
-		if(tag.Trim().Length > 0){
+		// Missing, blank or whitespace tags are ignored and the old tag is kept.
+		if(tag != null && tag.Trim().Length > 0){
 			if(oldTag != tag)
 				PlayerPrefs.SetInt(KEY_CROSSPROMO_CHANGED, 1);
 			crossPromoTag = tag;
@@ -68,7 +68,7 @@ public class CloudDataProvider : MonoBehaviour {
     yield return www;
     if(www.error == null && www.text != null) {
     	configInfo = ConfigInfo.fromText(www.text);
-    	if(configInfo != null){
+    	if(configInfo != null && configInfo.adInfo != null){
 	    	updateAdInterval(configInfo.adInfo.adInterval);
 	    	updateCrossPromo(configInfo.adInfo.crossPromo);
 			// Listeners are told only after a successful download and parse; on failure they are

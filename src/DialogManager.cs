@@ -22,7 +22,7 @@ public class DialogManager : MonoBehaviour {
     }
     
     public static DialogManager instance {
-        get { return instRef.Target as DialogManager; }
+        get { return instRef == null ? null : instRef.Target as DialogManager; }
     }
 
     /// <summary>
