@@ -348,8 +348,11 @@ public class DataManager : MonoBehaviour
         // updateHash must run after every field is assigned, or the load check rejects the file.
         data.updateHash();
 
-        bf.Serialize(file, data); //3
-        file.Close(); //4
+        try {
+            bf.Serialize(file, data); //3
+        } finally {
+            file.Close(); //4
+        }
     }
 
     void saveV2() {
@@ -360,13 +363,15 @@ public class DataManager : MonoBehaviour
         data.lastTimedDotCount = this.lastTimedDotCount;
         data.updateHash();
 
-        bf.Serialize(file, data); //3
-        file.Close(); //4
+        try {
+            bf.Serialize(file, data); //3
+        } finally {
+            file.Close(); //4
+        }
     }
 
     void saveV3() {
         BinaryFormatter bf = new BinaryFormatter(); //1
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV3.name); //2
         GameDataV3 data = new GameDataV3();
 
         // This throws IndexOutOfRange if a public array was resized below MAX_BINS, for example in
@@ -381,14 +386,17 @@ public class DataManager : MonoBehaviour
 
         data.updateHash();
 
-        bf.Serialize(file, data); //3
-        file.Close(); //4
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV3.name); //2
+        try {
+            bf.Serialize(file, data); //3
+        } finally {
+            file.Close(); //4
+        }
     }
 
     void saveV4()
     {
         BinaryFormatter bf = new BinaryFormatter(); //1
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV4.name); //2
         GameDataV4 data = new GameDataV4();
 
         for (int i = 0; i < MAX_BINS; i++)
@@ -401,8 +409,12 @@ public class DataManager : MonoBehaviour
 
         data.updateHash();
 
-        bf.Serialize(file, data); //3
-        file.Close(); //4
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV4.name); //2
+        try {
+            bf.Serialize(file, data); //3
+        } finally {
+            file.Close(); //4
+        }
     }
 
     public void load()
