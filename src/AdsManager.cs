@@ -132,6 +132,10 @@ public class AdsManager : MonoBehaviour {
   {
     string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
 
+    // The previous interstitial is spent or failed; release it before making a new one.
+    if(interstitial != null) {
+      interstitial.Destroy();
+    }
     // Create an interstitial.
     interstitial = new InterstitialAd(adUnitId);
     // Register for ad events.
