@@ -441,7 +441,6 @@ public class DotMaker : MonoBehaviour {
 	}
 
 	private GameObject pickPath() {
-		SegmentControl cur = curSegment.GetComponent<SegmentControl> ();
 		GameObject prefab = null;
 
 		if (lastPath == null) {
