@@ -337,8 +337,8 @@ public class DataManager : MonoBehaviour
     }
 
     void saveV1() {
-        BinaryFormatter bf = new BinaryFormatter(); //1
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV1.name); //2
+        BinaryFormatter bf = new BinaryFormatter();
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV1.name);
         GameDataV1 data = new GameDataV1();
 
         data.lifetimeDotCount = this.lifetimeDotCount;
@@ -349,29 +349,29 @@ public class DataManager : MonoBehaviour
         data.updateHash();
 
         try {
-            bf.Serialize(file, data); //3
+            bf.Serialize(file, data);
         } finally {
-            file.Close(); //4
+            file.Close();
         }
     }
 
     void saveV2() {
-        BinaryFormatter bf = new BinaryFormatter(); //1
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV2.name); //2
+        BinaryFormatter bf = new BinaryFormatter();
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV2.name);
         GameDataV2 data = new GameDataV2();
 
         data.lastTimedDotCount = this.lastTimedDotCount;
         data.updateHash();
 
         try {
-            bf.Serialize(file, data); //3
+            bf.Serialize(file, data);
         } finally {
-            file.Close(); //4
+            file.Close();
         }
     }
 
     void saveV3() {
-        BinaryFormatter bf = new BinaryFormatter(); //1
+        BinaryFormatter bf = new BinaryFormatter();
         GameDataV3 data = new GameDataV3();
 
         // This throws IndexOutOfRange if a public array was resized below MAX_BINS, for example in
@@ -386,17 +386,17 @@ public class DataManager : MonoBehaviour
 
         data.updateHash();
 
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV3.name); //2
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV3.name);
         try {
-            bf.Serialize(file, data); //3
+            bf.Serialize(file, data);
         } finally {
-            file.Close(); //4
+            file.Close();
         }
     }
 
     void saveV4()
     {
-        BinaryFormatter bf = new BinaryFormatter(); //1
+        BinaryFormatter bf = new BinaryFormatter();
         GameDataV4 data = new GameDataV4();
 
         for (int i = 0; i < MAX_BINS; i++)
@@ -409,11 +409,11 @@ public class DataManager : MonoBehaviour
 
         data.updateHash();
 
-        FileStream file = File.Create(Application.persistentDataPath + GameDataV4.name); //2
+        FileStream file = File.Create(Application.persistentDataPath + GameDataV4.name);
         try {
-            bf.Serialize(file, data); //3
+            bf.Serialize(file, data);
         } finally {
-            file.Close(); //4
+            file.Close();
         }
     }
 
@@ -429,9 +429,9 @@ public class DataManager : MonoBehaviour
     
     void loadV1() {
         if (File.Exists(Application.persistentDataPath + GameDataV1.name)) {
-            BinaryFormatter bf = new BinaryFormatter(); //1
+            BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + GameDataV1.name, FileMode.Open); //2
+            FileStream file = File.Open(Application.persistentDataPath + GameDataV1.name, FileMode.Open);
             try {
                 GameDataV1 data = bf.Deserialize(file) as GameDataV1;
 
@@ -453,9 +453,9 @@ public class DataManager : MonoBehaviour
 
     void loadV2() {
         if (File.Exists(Application.persistentDataPath + GameDataV2.name)) {
-            BinaryFormatter bf = new BinaryFormatter(); //1
+            BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + GameDataV2.name, FileMode.Open); //2
+            FileStream file = File.Open(Application.persistentDataPath + GameDataV2.name, FileMode.Open);
             try {
                 GameDataV2 data = bf.Deserialize(file) as GameDataV2;
                 if (data != null && data.isHashValid()) {
@@ -471,9 +471,9 @@ public class DataManager : MonoBehaviour
 
     void loadV3() {
         if (File.Exists(Application.persistentDataPath + GameDataV3.name)) {
-            BinaryFormatter bf = new BinaryFormatter(); //1
+            BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + GameDataV3.name, FileMode.Open); //2
+            FileStream file = File.Open(Application.persistentDataPath + GameDataV3.name, FileMode.Open);
             try {
                 GameDataV3 data = bf.Deserialize(file) as GameDataV3;
                 if (data != null && data.isHashValid()) {
@@ -501,9 +501,9 @@ public class DataManager : MonoBehaviour
     void loadV4() {
         if (File.Exists(Application.persistentDataPath + GameDataV4.name))
         {
-            BinaryFormatter bf = new BinaryFormatter(); //1
+            BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + GameDataV4.name, FileMode.Open); //2
+            FileStream file = File.Open(Application.persistentDataPath + GameDataV4.name, FileMode.Open);
             try
             {
                 GameDataV4 data = bf.Deserialize(file) as GameDataV4;
