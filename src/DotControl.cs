@@ -190,7 +190,7 @@ public class DotControl : MonoBehaviour
     {
         if (DataManager.instance.particleSparkle != null)
         {
-            ParticleSystem part = Instantiate(DataManager.instance.particleSparkle, transform.position, Quaternion.identity) as ParticleSystem;
+            ParticleSystem part = Instantiate(DataManager.instance.particleSparkle, transform.position, Quaternion.identity);
             // Sparkle takes the dot's colour before it switches to visitedColor.
             part.startColor = spriteRenderer.color;
             Destroy(part.gameObject, part.startLifetime);

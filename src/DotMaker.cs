@@ -280,7 +280,7 @@ public class DotMaker : MonoBehaviour {
 			unlockedSegmentIndex = -1;
 		}
 
-		GameObject newSegment = (GameObject) Instantiate (prefab, position, Quaternion.identity);
+		GameObject newSegment = Instantiate (prefab, position, Quaternion.identity);
 		print ("Make segment " + newSegment.name);
 		activeSegments.AddLast (newSegment);
 
@@ -308,7 +308,7 @@ public class DotMaker : MonoBehaviour {
 
 			if (list.Count > 0) {
 				GameObject sel = pick (list).segmentPrefab;
-				GameObject newSegment = (GameObject) Instantiate (sel, branch.position, Quaternion.identity);
+				GameObject newSegment = Instantiate (sel, branch.position, Quaternion.identity);
 				SegmentControl content = newSegment.GetComponent<SegmentControl> ();
 				DotControl control = branch.gameObject.GetComponent<DotControl> ();
 				print ("add branch " + sel.name);
@@ -331,7 +331,7 @@ public class DotMaker : MonoBehaviour {
 	}
 
 	private Vector3 addCheckpoint(Vector3 position) {
-		GameObject minicheck = (GameObject) Instantiate (checkpointDot, position, Quaternion.identity);
+		GameObject minicheck = Instantiate (checkpointDot, position, Quaternion.identity);
 		GameObject lastSegment = activeSegments.Last.Value;
 
 		if (lastSegment != null) {

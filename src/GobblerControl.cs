@@ -129,7 +129,7 @@ public class GobblerControl : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		dm = GetComponent<DotMaker>();
-		socialControl = GetComponent<SocialControl>() as SocialControl;
+		socialControl = GetComponent<SocialControl>();
 		DataManager.instance.dotCount = 0;
 		if(DataManager.instance.playMode == DataManager.PlayMode.ENDLESS) {
 			if(endlessImage != null) {
