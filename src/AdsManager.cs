@@ -150,13 +150,12 @@ public class AdsManager : MonoBehaviour {
 
   private AdRequest createAdRequest()
   {
-      AdRequest request = new AdRequest.Builder()
+      return new AdRequest.Builder()
               .AddTestDevice("SIMULATOR")       // Simulator.
               .AddKeyword("game")
               .TagForChildDirectedTreatment(false)
               .AddExtra("color_bg", "9B30FF")
               .Build();
-      return request;
   }
 
   private bool isPastEngagementInterval(int offset = 0) {

@@ -32,8 +32,7 @@ public class DialogManager : MonoBehaviour {
     public Dialog dialogDecide(string message,
                                Dialog.DialogButtonClicked left,
                                Dialog.DialogButtonClicked right = null) {
-        Dialog dialog = dialog2Button;
-        return dialog.setMessage(message)
+        return dialog2Button.setMessage(message)
              .setButtonText(yesText, null, noText)
              .setCallbacks(left, null, right);
     }
@@ -44,8 +43,7 @@ public class DialogManager : MonoBehaviour {
     public Dialog dialogConfirm(string message,
                                 string buttonText,
                                 Dialog.DialogButtonClicked ok = null) {
-        Dialog dialog = dialog1Btn;
-        return dialog.setMessage(message)
+        return dialog1Btn.setMessage(message)
                 .setButtonText(null, buttonText, null)
                 .setCallbacks(null, ok, null);
     }

@@ -474,11 +474,9 @@ public class DotMaker : MonoBehaviour {
 
 				// segment must be unlocked and have a non-zero probability
 				if (control != null && control.level <= curLevel && prefs [i] > 0) {
-					float left = mid;
-
 					// check if it fits inside the bounds of the screen
-					if (left + control.rightBound <= rightBound &&
-					    left - control.leftBound >= leftBound) {
+					if (mid + control.rightBound <= rightBound &&
+					    mid - control.leftBound >= leftBound) {
 						SegmentControl.SegmentInfo info = new SegmentControl.SegmentInfo (input [i]);
 						info.index = i;
 						info.prob = prefs[i];

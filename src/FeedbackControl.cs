@@ -124,13 +124,11 @@ public class FeedbackControl : MonoBehaviour
         bool neverAgain = PlayerPrefs.GetInt(KEY_NEVER_ASK, 0) == 1;
         // Asks only on every ratingInterval-th launch. For example, with an interval of 3, that
         // means launches 0, 3, 6 and so on.
-        bool ret = !DataManager.instance.ratingBarShown &&
+        return !DataManager.instance.ratingBarShown &&
             !hasRated && 
             !neverAgain &&
             score > scoreThresh &&
             (DataManager.getLaunchCount() % ratingInterval) == 0;
-
-        return ret;
     }
 
     public void onToggle(bool toggle)

@@ -51,9 +51,7 @@ public class ScoreControl : MonoBehaviour {
 	/// </summary>
 	public void updateScore(DataManager.PlayMode mode) {
 		int score = 0;
-		int lifetimeScore = 0;
-
-		lifetimeScore = DataManager.instance.lifetimeDotCount;
+		int lifetimeScore = DataManager.instance.lifetimeDotCount;
 		this.selectedPlayMode = mode;
 		switch (mode) {
 		case DataManager.PlayMode.TIMED:
