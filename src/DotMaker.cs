@@ -166,19 +166,19 @@ public class DotMaker : MonoBehaviour {
 	}
 
 	public int nextLevel () {
-		int highScore = -1;
+		int level = -1;
 
 		if (dotLevelsScore != null) {
 			int bestDots = DataManager.instance.bestDotCount;
 			for (int i = 1; i < dotLevelsScore.Length; ++i) {
 				if (dotLevelsScore[i] > bestDots) {
-					highScore = i;
+					level = i;
 					break;
 				}
 			}
 		}
 
-		return highScore;
+		return level;
 	}
 
 	public int highScoreForLevel (int level) {
@@ -194,16 +194,16 @@ public class DotMaker : MonoBehaviour {
 	/// If neither exists, any earlier pending unlock is left as it is.
 	/// </summary>
 	public void forceUnlockedSegment (int level) {
-		int regionIndex = searchSegment (regionPrefabs, level);
+		int segmentIndex = searchSegment (regionPrefabs, level);
 		SegmentControl.SegmentType type = SegmentControl.SegmentType.REGION;
 
-		if (regionIndex == -1) {
-			regionIndex = searchSegment (pathPrefabs, level);
+		if (segmentIndex == -1) {
+			segmentIndex = searchSegment (pathPrefabs, level);
 			type = SegmentControl.SegmentType.PATH;
 		}
 
-		if (regionIndex != -1) {
-			unlockedSegmentIndex = regionIndex;
+		if (segmentIndex != -1) {
+			unlockedSegmentIndex = segmentIndex;
 			unlockedSegmentType = type;
 		}
 	}

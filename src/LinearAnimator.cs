@@ -34,15 +34,14 @@ public class LinearAnimator : MonoBehaviour {
 		if(theta > 2 * Mathf.PI) {
 			theta -= 2 * Mathf.PI;
 		}
-		// Despite the name, this is the displacement along whichever axis orientation selects.
-		float ypos = offset + range * Mathf.Sin(theta);
-		// calc the y value
+		// The displacement along whichever axis orientation selects.
+		float displacement = offset + range * Mathf.Sin(theta);
 		switch(orientation) {
 		case Orientation.HORIZONTAL:
-			transform.localPosition = new Vector3(ypos, 0, 0) + originalPos;
+			transform.localPosition = new Vector3(displacement, 0, 0) + originalPos;
 			break;
 		case Orientation.VERTICAL:
-			transform.localPosition = new Vector3(0, ypos, 0) + originalPos;
+			transform.localPosition = new Vector3(0, displacement, 0) + originalPos;
 			break;
 		}
 	}
