@@ -318,7 +318,7 @@ public class GobblerControl : MonoBehaviour {
 	private void checkBranch(GameObject g, DotControl dc) {
 		// Branch bonuses depend on the exact GameObject names "branchleft" and "branchright", and
 		// apply only while the branch still has children.
-		if(g.name.Equals("branchleft") || g.name.Equals("branchright")) {
+		if(g.name.Equals(DotMaker.BRANCH_LEFT) || g.name.Equals(DotMaker.BRANCH_RIGHT)) {
 			if(g.transform.childCount > 0) {
 				g.BroadcastMessage("visitDelayed");
 				// The branch score is added on top of the single dot counted in captureDot.
